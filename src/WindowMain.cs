@@ -1,0 +1,6 @@
+namespace ScannerTool_v4
+{
+    internal class WindowMain : System.Windows.Forms.Form
+    {
+    }
+}
