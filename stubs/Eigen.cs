@@ -285,7 +285,7 @@ namespace Eigen
 		internal double m_s;
 	}
 
-	// Tags: reached only through casts.
+	// Tags: no fields of their own; reached through casts, or held as empty fields.
 	internal struct MatrixXpr
 	{
 	}
@@ -775,7 +775,7 @@ namespace Eigen.@internal
 	{
 	}
 
-	// Tags: reached only through casts.
+	// Tags: no fields of their own; reached through casts, or held as empty fields.
 	internal struct false_type
 	{
 	}
