@@ -850,7 +850,10 @@ internal unsafe partial class Module1
 		}
 		result->m_rows = rows;
 		result->m_cols = cols;
-		System.Runtime.InteropServices.Marshal.Copy(values, 0, (System.IntPtr)result->m_data, rows * cols);
+		for(int k = 0; k < rows * cols; k++)
+		{
+			result->m_data[k] = values[k];
+		}
 	}
 
 	internal static void CallAssignNullary(PlainObjectBase* dst, int func, int tag, NullaryExpr* src)

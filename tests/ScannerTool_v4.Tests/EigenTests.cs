@@ -154,6 +154,12 @@ public unsafe class EigenTests
 		holder.m_matrix = &a;
 		Module1.EvaluateProductInto(&holder, (ProductXpr*)((byte*)&product + 1));
 		Assert.Equal(new double[] { 7, 15, 10, 22 }, new[] { a.m_data[0], a.m_data[1], a.m_data[2], a.m_data[3] });
+		// An empty product into an empty matrix leaves it empty.
+		MatrixXd e = new MatrixXd { m_rows = 0, m_cols = 2 };
+		product.m_lhs = &e;
+		holder.m_matrix = &e;
+		Module1.EvaluateProductInto(&holder, (ProductXpr*)((byte*)&product + 1));
+		Assert.True(e.m_data == null && e.m_rows == 0 && e.m_cols == 2);
 		Module1._aligned_free(a.m_data);
 		Module1._aligned_free(r.m_data);
 	}
