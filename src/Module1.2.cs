@@ -11,7 +11,7 @@ internal unsafe partial class Module1
         // Rejects counts whose doubling would overflow before _Size is computed.
         if (_Count > uint.MaxValue / 2)
         {
-            bxd();
+            _Throw_bad_array_new_length();
         }
         void* _Result;
         uint _Size = _Count << 1;
@@ -25,7 +25,7 @@ internal unsafe partial class Module1
             // wrapped.
             if (_Block_size <= _Size)
             {
-                bxd();
+                _Throw_bad_array_new_length();
             }
             void* _Ptr = @new(_Block_size);
             if (_Ptr == null)
@@ -52,25 +52,25 @@ internal unsafe partial class Module1
     internal static void DestroyModel(Model* model)
     {
         // Only the index vector at offset 8 owns memory that is released here.
-        TidyIndexVector((std.tc*)((byte*)model + 8));
+        TidyIndexVector((std.UIntVector*)((byte*)model + 8));
     }
 
-    internal static uint GetModelIndex(RigidModels* models, std.bd* gameModelName)
+    internal static uint GetModelIndex(RigidModels* models, std.String* gameModelName)
     {
-        return (uint)(*(int*)bna((std.sx*)models, gameModelName));
+        return (uint)(*(int*)GetOrInsertValue((std.Tree*)models, gameModelName));
     }
 
-    internal static void DestroyVerTexVector(std.sy* vector)
+    internal static void DestroyVerTexVector(std.VerTexFormatVector* vector)
     {
         TidyVerTexVector(vector);
     }
 
-    internal static void DestroyVertexVector(std.sz* vector)
+    internal static void DestroyVertexVector(std.VertexFormatVector* vector)
     {
         TidyVertexVector(vector);
     }
 
-    internal static std.ss* GetTreeHead(std.tb* tree, std.ss* result)
+    internal static std.TreeIterator* GetTreeHead(std.Tree* tree, std.TreeIterator* result)
     {
         *(void**)result = *(void**)tree;
         return(result);
@@ -79,12 +79,12 @@ internal unsafe partial class Module1
     /// <summary>
     /// Empties the vector by moving last back to first; the capacity stays allocated.
     /// </summary>
-    internal static void ClearIndexVector(std.tc* vector)
+    internal static void ClearIndexVector(std.UIntVector* vector)
     {
         *(void**)((byte*)vector + 4) = *(void**)vector;
     }
 
-    internal static int CompareString(std.bd* text, std.bd* _Right)
+    internal static int CompareString(std.String* text, std.String* _Right)
     {
         sbyte* _Right_cstr;
         // The code reads the string layout as length at offset 16 and capacity at offset 20. A
@@ -99,14 +99,14 @@ internal unsafe partial class Module1
         {
             _Right_cstr = (sbyte*)_Right;
         }
-        return(blx(text, 0, *(uint*)((byte*)text + 16), _Right_cstr, _Right_len));
+        return(CompareSubstring(text, 0, *(uint*)((byte*)text + 16), _Right_cstr, _Right_len));
     }
 
     /// <summary>
     /// Vectors here keep first at offset 0, last at offset 4 and the capacity end at offset 8. The
     /// free uses the capacity count. All three are nulled so a second call does nothing.
     /// </summary>
-    internal static void TidyVerTexVector(std.sy* vector)
+    internal static void TidyVerTexVector(std.VerTexFormatVector* vector)
     {
         void* _Ptr = *(void**)vector;
         if (_Ptr != null)
@@ -119,7 +119,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void TidyVertexVector(std.sz* vector)
+    internal static void TidyVertexVector(std.VertexFormatVector* vector)
     {
         void* _Ptr = *(void**)vector;
         if (_Ptr != null)
@@ -135,14 +135,14 @@ internal unsafe partial class Module1
     /// <summary>
     /// Frees only the single head node; the nodes under it must be erased first.
     /// </summary>
-    internal static void FreeTreeHead(std.th* tree)
+    internal static void FreeTreeHead(std.Tree* tree)
     {
-        FreeTreeNodes(*(std.tg**)tree, 1);
+        FreeTreeNodes(*(std.TreeNode**)tree, 1);
     }
 
-    internal static void EraseTree(std.tb* tree, std.tg* _Rootnode)
+    internal static void EraseTree(std.Tree* tree, std.TreeNode* _Rootnode)
     {
-        std.tg* _Node = _Rootnode;
+        std.TreeNode* _Node = _Rootnode;
         // A nonzero byte at offset 13 marks the sentinel node, where recursion stops.
         if (*(sbyte*)((byte*)_Rootnode + 13) == 0)
         {
@@ -150,12 +150,12 @@ internal unsafe partial class Module1
             {
                 // Recurses only into the child at offset 8 and loops down the child at offset 0.
                 // Stack depth therefore grows with one side of the tree only.
-                EraseTree(tree, *(std.tg**)((byte*)_Node + 8));
+                EraseTree(tree, *(std.TreeNode**)((byte*)_Node + 8));
                 // The next node is read before this node is freed, because its fields are unusable
                 // afterwards.
-                _Node = *(std.tg**)_Node;
+                _Node = *(std.TreeNode**)_Node;
                 // The value stored at offset 16 is destroyed before its node's memory is returned.
-                bos((std.ta*)((byte*)_Rootnode + 16), 0);
+                DestroyNodeValue((std.TreeNodeValue*)((byte*)_Rootnode + 16), 0);
                 FreeTreeNodes(_Rootnode, 1);
                 _Rootnode = _Node;
             }
@@ -163,7 +163,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void TidyIndexVector(std.tc* vector)
+    internal static void TidyIndexVector(std.UIntVector* vector)
     {
         void* _Ptr = *(void**)vector;
         if (_Ptr != null)
@@ -176,27 +176,27 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static std.su* GetIndexVectorEnd(std.tc* vector, std.su* result)
+    internal static std.UIntIterator* GetIndexVectorEnd(std.UIntVector* vector, std.UIntIterator* result)
     {
         *(void**)result = *(void**)((byte*)vector + 4);
         return(result);
     }
 
-    internal static std.su* GetIndexVectorBegin(std.tc* vector, std.su* result)
+    internal static std.UIntIterator* GetIndexVectorBegin(std.UIntVector* vector, std.UIntIterator* result)
     {
         *(void**)result = *(void**)vector;
         return(result);
     }
 
-    internal static std.tk* SetStringIterator(std.tk* iterator, std.bd* text)
+    internal static std.StringIterator* SetStringIterator(std.StringIterator* iterator, std.String* text)
     {
-        *(std.bd**)iterator = text;
+        *(std.String**)iterator = text;
         return(iterator);
     }
 
-    internal static std.tl* SetConstStringIterator(std.tl* iterator, std.bd* text)
+    internal static std.ConstStringIterator* SetConstStringIterator(std.ConstStringIterator* iterator, std.String* text)
     {
-        *(std.bd**)iterator = text;
+        *(std.String**)iterator = text;
         return(iterator);
     }
 
@@ -204,7 +204,7 @@ internal unsafe partial class Module1
     /// True only when _Left sorts strictly before _Right, so equal strings compare as not-less in
     /// both directions.
     /// </summary>
-    internal static bool StringLess(std.bd* _Left, std.bd* _Right)
+    internal static bool StringLess(std.String* _Left, std.String* _Right)
     {
         sbyte* _Right_cstr;
         uint _Right_len = *(uint*)((byte*)_Right + 16);
@@ -216,7 +216,7 @@ internal unsafe partial class Module1
         {
             _Right_cstr = (sbyte*)_Right;
         }
-        return blx(_Left, 0, *(uint*)((byte*)_Left + 16), _Right_cstr, _Right_len) < 0;
+        return CompareSubstring(_Left, 0, *(uint*)((byte*)_Left + 16), _Right_cstr, _Right_len) < 0;
     }
 
     internal static void FreeUInts(uint* _Ptr, uint _Count)
@@ -317,7 +317,7 @@ internal unsafe partial class Module1
         delete((void*)_Ptr);
     }
 
-    internal static void FreeTreeNodes(std.tg* _Ptr, uint _Count)
+    internal static void FreeTreeNodes(std.TreeNode* _Ptr, uint _Count)
     {
         // Counts above this would overflow the 60-byte multiply below.
         if (_Count > uint.MaxValue / 60)
@@ -344,7 +344,7 @@ internal unsafe partial class Module1
             {
                 _invalid_parameter_noinfo_noreturn();
             }
-            _Ptr = (std.tg*)_Offset;
+            _Ptr = (std.TreeNode*)_Offset;
         }
         delete((void*)_Ptr);
     }
@@ -358,7 +358,7 @@ internal unsafe partial class Module1
         }
         if (_Count > uint.MaxValue / 4)
         {
-            bxd();
+            _Throw_bad_array_new_length();
         }
         void* _Result;
         uint _Size = _Count << 2;
@@ -368,7 +368,7 @@ internal unsafe partial class Module1
             uint _Block_size = _Size + _Alignment + 3;
             if (_Block_size <= _Size)
             {
-                bxd();
+                _Throw_bad_array_new_length();
             }
             void* _Ptr = @new(_Block_size);
             if (_Ptr == null)
@@ -397,7 +397,7 @@ internal unsafe partial class Module1
         }
         if (_Count > uint.MaxValue / 20)
         {
-            bxd();
+            _Throw_bad_array_new_length();
         }
         void* _Result;
         // 20-byte elements; the count check above keeps this product from overflowing.
@@ -408,7 +408,7 @@ internal unsafe partial class Module1
             uint _Block_size = _Size + _Alignment + 3;
             if (_Block_size <= _Size)
             {
-                bxd();
+                _Throw_bad_array_new_length();
             }
             void* _Ptr = @new(_Block_size);
             if (_Ptr == null)
@@ -437,7 +437,7 @@ internal unsafe partial class Module1
         }
         if (_Count > uint.MaxValue / 24)
         {
-            bxd();
+            _Throw_bad_array_new_length();
         }
         void* _Result;
         // 24-byte elements.
@@ -448,7 +448,7 @@ internal unsafe partial class Module1
             uint _Block_size = _Size + _Alignment + 3;
             if (_Block_size <= _Size)
             {
-                bxd();
+                _Throw_bad_array_new_length();
             }
             void* _Ptr = @new(_Block_size);
             if (_Ptr == null)
@@ -469,7 +469,7 @@ internal unsafe partial class Module1
         return (VertexFormat*)_Result;
     }
 
-    internal static std.tg* AllocateTreeNodes(uint _Count, std.tg* hint, bool _Try_aligned_allocation)
+    internal static std.TreeNode* AllocateTreeNodes(uint _Count, std.TreeNode* hint, bool _Try_aligned_allocation)
     {
         if (_Count == 0)
         {
@@ -477,7 +477,7 @@ internal unsafe partial class Module1
         }
         if (_Count > uint.MaxValue / 60)
         {
-            bxd();
+            _Throw_bad_array_new_length();
         }
         void* _Result;
         // Tree nodes are 60 bytes; FreeTreeNodes must be given the same count.
@@ -488,7 +488,7 @@ internal unsafe partial class Module1
             uint _Block_size = _Size + _Alignment + 3;
             if (_Block_size <= _Size)
             {
-                bxd();
+                _Throw_bad_array_new_length();
             }
             void* _Ptr = @new(_Block_size);
             if (_Ptr == null)
@@ -506,22 +506,22 @@ internal unsafe partial class Module1
                 _invalid_parameter_noinfo_noreturn();
             }
         }
-        return (std.tg*)_Result;
+        return (std.TreeNode*)_Result;
     }
 
     /// <summary>
     /// Treats the matrix as three groups of three floats, 12 bytes apart, and scales all nine in
     /// place.
     /// </summary>
-    internal static glm.bb* ScaleMatrix(glm.bb* matrix, float s)
+    internal static glm.mat3* ScaleMatrix(glm.mat3* matrix, float s)
     {
-        ScaleVector((glm.bc*)matrix, s);
-        ScaleVector((glm.bc*)((byte*)matrix + 12), s);
-        ScaleVector((glm.bc*)((byte*)matrix + 24), s);
+        ScaleVector((glm.vec3*)matrix, s);
+        ScaleVector((glm.vec3*)((byte*)matrix + 12), s);
+        ScaleVector((glm.vec3*)((byte*)matrix + 24), s);
         return(matrix);
     }
 
-    internal static glm.bc* ScaleVector(glm.bc* vector, float scalar)
+    internal static glm.vec3* ScaleVector(glm.vec3* vector, float scalar)
     {
         float* _Values = (float*)vector;
         _Values[0] *= scalar;
@@ -532,14 +532,14 @@ internal unsafe partial class Module1
 
     internal static void DestroyMarsControl(MARSControl* control)
     {
-        if (aeh)
+        if (MarsControlOpen)
         {
-            bpn(control);
+            ReleaseMarsControl(control);
         }
     }
 
     [System.Security.SecuritySafeCritical]
-    internal static System.IO.Ports.SerialPort GetSerialPort(ts* handle)
+    internal static System.IO.Ports.SerialPort GetSerialPort(gcroot* handle)
     {
         // The handle's first 4 bytes hold a GCHandle value as an int; Target returns the port
         // object it keeps alive.
@@ -548,7 +548,7 @@ internal unsafe partial class Module1
     }
 
     [System.Diagnostics.DebuggerStepThrough, System.Security.SecurityCritical]
-    internal static ts* SetSerialPort(ts* handle, System.IO.Ports.SerialPort t)
+    internal static gcroot* SetSerialPort(gcroot* handle, System.IO.Ports.SerialPort t)
     {
         System.Runtime.InteropServices.GCHandle _Handle = (System.Runtime.InteropServices.GCHandle)new System.IntPtr(*(int*)handle);
         _Handle.Target = t;
@@ -556,7 +556,7 @@ internal unsafe partial class Module1
     }
 
     [System.Diagnostics.DebuggerStepThrough, System.Security.SecurityCritical]
-    internal static void FreeSerialPort(ts* handle)
+    internal static void FreeSerialPort(gcroot* handle)
     {
         // After Free the handle slot is zeroed, so a later Get or Set on it fails rather than
         // reaching a freed handle.
@@ -574,38 +574,39 @@ internal unsafe partial class Module1
     {
     }
 
-    internal static void DestroyInnerContainer(std.tt* owner)
+    internal static void DestroyInnerContainer(TreeOwner* owner)
     {
-        // The container starts at offset 112 in owner. bqi runs before bvs on the same address.
-        std.tt* _Head_local2 = (std.tt*)((byte*)owner + 112);
-        bqi(_Head_local2);
-        bvs((std.cd*)_Head_local2);
+        // The container starts at offset 112 in owner. ClearTree runs before FreeTreeHead on the
+        // same address.
+        std.Tree* tree = (std.Tree*)((byte*)owner + 112);
+        ClearTree(tree);
+        FreeTreeHead(tree);
     }
 
-    internal static void DestroyByteVector(std.tu* vector)
+    internal static void DestroyByteVector(std.ByteVector* vector)
     {
         TidyByteVector(vector);
     }
 
-    internal static void TidyByteVector(std.tu* vector)
+    internal static void TidyByteVector(std.ByteVector* vector)
     {
         void* _Ptr = *(void**)vector;
         if (_Ptr != null)
         {
             // Passes the capacity in bytes, since elements are single bytes.
-            ane((sbyte*)_Ptr, (uint)(*(byte**)((byte*)vector + 8) - (byte*)_Ptr));
+            FreeBytes((sbyte*)_Ptr, (uint)(*(byte**)((byte*)vector + 8) - (byte*)_Ptr));
             *(void**)vector = null;
             *(void**)((byte*)vector + 4) = null;
             *(void**)((byte*)vector + 8) = null;
         }
     }
 
-    internal static std.bd* AssignString(std.bd* text, std.bd* _Right)
+    internal static std.String* AssignString(std.String* text, std.String* _Right)
     {
         // Self-assignment is skipped so the string is never copied onto itself.
         if (text != _Right)
         {
-            alv(text, _Right, 0, unchecked((uint)(-1)));
+            AssignSubstring(text, _Right, 0, unchecked((uint)(-1)));
         }
         return(text);
     }
@@ -632,7 +633,7 @@ internal unsafe partial class Module1
         {
             _Mul_result = uint.MaxValue;
         }
-        *(void**)((byte*)collection + 12) = bvh(_Mul_result);
+        *(void**)((byte*)collection + 12) = NewArray(_Mul_result);
         return(collection);
     }
 
@@ -664,7 +665,7 @@ internal unsafe partial class Module1
         {
             _Mul_result = uint.MaxValue;
         }
-        *(void**)((byte*)collection + 12) = bvh(_Mul_result);
+        *(void**)((byte*)collection + 12) = NewArray(_Mul_result);
     }
 
     /// <summary>
@@ -688,7 +689,7 @@ internal unsafe partial class Module1
 
     internal static std.ios_base* SetFixedFormat(std.ios_base* _Iosbase)
     {
-        bzz(_Iosbase, 8192, 12288);
+        setf(_Iosbase, 8192, 12288);
         return(_Iosbase);
     }
 
@@ -711,13 +712,13 @@ internal unsafe partial class Module1
 
     internal static bool ProcessImage(VividControl* control, CVvdImage* ImageData, bool bLog, bool bDark)
     {
-        return Module1.brm(control, ImageData, bLog, bDark, 1);
+        return ProcessImageWithMode(control, ImageData, bLog, bDark, 1);
     }
 
     /// <summary>
     /// A zero scalar is not checked, so each component becomes infinity or NaN under float rules.
     /// </summary>
-    internal static glm.bc* DivideVector(glm.bc* result, glm.bc* v, float scalar)
+    internal static glm.vec3* DivideVector(glm.vec3* result, glm.vec3* v, float scalar)
     {
         float* _Out = (float*)result;
         float* _In = (float*)v;
@@ -727,31 +728,31 @@ internal unsafe partial class Module1
         return(result);
     }
 
-    internal static void DestroyObjectVector(std.bk* vector)
+    internal static void DestroyObjectVector(std.ObjectPointerVector* vector)
     {
         TidyObjectVector(vector);
     }
 
-    internal static void PushBackString(std.bj* vector, std.bd* _Val)
+    internal static void PushBackString(std.StringVector* vector, std.String* _Val)
     {
-        std.bd* _Mylast = *(std.bd**)((byte*)vector + 4);
+        std.String* _Mylast = *(std.String**)((byte*)vector + 4);
         // _Val may point into this vector's own storage. Growing can reallocate it, so the
         // element's index is kept and the source is found again after growth.
-        if (_Val < _Mylast && *(std.bd**)vector <= _Val)
+        if (_Val < _Mylast && *(std.String**)vector <= _Val)
         {
             int _Idx = (int)(((byte*)_Val - *(byte**)vector) / 24);
-            if (_Mylast == *(std.bd**)((byte*)vector + 8))
+            if (_Mylast == *(std.String**)((byte*)vector + 8))
             {
-                bsd(vector, 1);
+                GrowStringVector(vector, 1);
             }
-            // Recomputed from the index because bsd may have moved the storage.
-            std.bd* _Source = (std.bd*)(*(byte**)vector + _Idx * 24);
-            std.bd* _Obj = *(std.bd**)((byte*)vector + 4);
+            // Recomputed from the index because GrowStringVector may have moved the storage.
+            std.String* _Source = (std.String*)(*(byte**)vector + _Idx * 24);
+            std.String* _Obj = *(std.String**)((byte*)vector + 4);
             try
             {
                 if (_Obj != null)
                 {
-                    ajy(_Obj, _Source);
+                    ConstructStringCopy(null, _Obj, _Source);
                 }
             }
             catch
@@ -763,27 +764,27 @@ internal unsafe partial class Module1
         }
         else
         {
-            if (_Mylast == *(std.bd**)((byte*)vector + 8))
+            if (_Mylast == *(std.String**)((byte*)vector + 8))
             {
-                bsd(vector, 1);
+                GrowStringVector(vector, 1);
             }
             // _Val lies outside the storage here, so it stays valid across any reallocation.
-            ConstructStringCopy((std.tz*)vector, *(std.bd**)((byte*)vector + 4), _Val);
+            ConstructStringCopy((std.Allocator*)vector, *(std.String**)((byte*)vector + 4), _Val);
             *(byte**)((byte*)vector + 4) += 24;
         }
     }
 
-    internal static void DestroyStringVector(std.bj* vector)
+    internal static void DestroyStringVector(std.StringVector* vector)
     {
         TidyStringVector(vector);
     }
 
-    internal static void DestroyCollectionVector(std.be* vector)
+    internal static void DestroyCollectionVector(std.CollectionPointerVector* vector)
     {
         TidyCollectionVector(vector);
     }
 
-    internal static void TidyObjectVector(std.bk* vector)
+    internal static void TidyObjectVector(std.ObjectPointerVector* vector)
     {
         void* _Ptr = *(void**)vector;
         if (_Ptr != null)
@@ -800,45 +801,45 @@ internal unsafe partial class Module1
     /// Each element from first to last is destroyed before the storage is freed, and freed by
     /// capacity, not by size.
     /// </summary>
-    internal static void TidyStringVector(std.bj* vector)
+    internal static void TidyStringVector(std.StringVector* vector)
     {
         void* _Ptr = *(void**)vector;
         if (_Ptr != null)
         {
-            std.bd* _Last = *(std.bd**)((byte*)vector + 4);
-            std.bd* _First = (std.bd*)_Ptr;
+            std.String* _Last = *(std.String**)((byte*)vector + 4);
+            std.String* _First = (std.String*)_Ptr;
             if (_First != _Last)
             {
                 do
                 {
-                    als(_First, true, 0);
-                    _First = (std.bd*)((byte*)_First + 24);
+                    TidyString(_First, true, 0);
+                    _First = (std.String*)((byte*)_First + 24);
                 }
                 while (_First != _Last);
             }
             // The start pointer is read again for the free, after the element loop has moved
             // _First.
             _Ptr = *(void**)vector;
-            FreeStrings((std.bd*)_Ptr, (uint)((*(byte**)((byte*)vector + 8) - (byte*)_Ptr) / 24));
+            FreeStrings((std.String*)_Ptr, (uint)((*(byte**)((byte*)vector + 8) - (byte*)_Ptr) / 24));
             *(void**)vector = null;
             *(void**)((byte*)vector + 4) = null;
             *(void**)((byte*)vector + 8) = null;
         }
     }
 
-    internal static std.tw* GetVectorEnd(std.bf* vector, std.tw* result)
+    internal static std.VectorIterator* GetVectorEnd(std.Vector* vector, std.VectorIterator* result)
     {
         *(void**)result = *(void**)((byte*)vector + 4);
         return(result);
     }
 
-    internal static std.tw* GetVectorBegin(std.bf* vector, std.tw* result)
+    internal static std.VectorIterator* GetVectorBegin(std.Vector* vector, std.VectorIterator* result)
     {
         *(void**)result = *(void**)vector;
         return(result);
     }
 
-    internal static void TidyCollectionVector(std.be* vector)
+    internal static void TidyCollectionVector(std.CollectionPointerVector* vector)
     {
         void* _Ptr = *(void**)vector;
         if (_Ptr != null)
@@ -855,7 +856,7 @@ internal unsafe partial class Module1
     /// Each output component is the dot product of v with one group of three consecutive floats of
     /// m. With the identity matrix the output equals v.
     /// </summary>
-    internal static glm.bc* MultiplyVectorMatrix(glm.bc* result, glm.bc* v, glm.bb* m)
+    internal static glm.vec3* MultiplyVectorMatrix(glm.vec3* result, glm.vec3* v, glm.mat3* m)
     {
         float* _Out = (float*)result;
         float* _M = (float*)m;
@@ -903,7 +904,7 @@ internal unsafe partial class Module1
         delete((void*)_Ptr);
     }
 
-    internal static void FreeStrings(std.bd* _Ptr, uint _Count)
+    internal static void FreeStrings(std.String* _Ptr, uint _Count)
     {
         if (_Count > uint.MaxValue / 24)
         {
@@ -929,7 +930,7 @@ internal unsafe partial class Module1
             {
                 _invalid_parameter_noinfo_noreturn();
             }
-            _Ptr = (std.bd*)_Offset;
+            _Ptr = (std.String*)_Offset;
         }
         delete((void*)_Ptr);
     }
@@ -942,7 +943,7 @@ internal unsafe partial class Module1
         }
         if (_Count > uint.MaxValue / 4)
         {
-            bxd();
+            _Throw_bad_array_new_length();
         }
         void* _Result;
         uint _Size = _Count << 2;
@@ -952,7 +953,7 @@ internal unsafe partial class Module1
             uint _Block_size = _Size + _Alignment + 3;
             if (_Block_size <= _Size)
             {
-                bxd();
+                _Throw_bad_array_new_length();
             }
             void* _Ptr = @new(_Block_size);
             if (_Ptr == null)
@@ -1012,7 +1013,7 @@ internal unsafe partial class Module1
         }
         if (_Count > uint.MaxValue / 4)
         {
-            bxd();
+            _Throw_bad_array_new_length();
         }
         void* _Result;
         uint _Size = _Count << 2;
@@ -1022,7 +1023,7 @@ internal unsafe partial class Module1
             uint _Block_size = _Size + _Alignment + 3;
             if (_Block_size <= _Size)
             {
-                bxd();
+                _Throw_bad_array_new_length();
             }
             void* _Ptr = @new(_Block_size);
             if (_Ptr == null)
@@ -1043,7 +1044,7 @@ internal unsafe partial class Module1
         return (CVIObject**)_Result;
     }
 
-    internal static std.bd* AllocateStrings(uint _Count, std.bd* hint, bool _Try_aligned_allocation)
+    internal static std.String* AllocateStrings(uint _Count, std.String* hint, bool _Try_aligned_allocation)
     {
         if (_Count == 0)
         {
@@ -1051,7 +1052,7 @@ internal unsafe partial class Module1
         }
         if (_Count > uint.MaxValue / 24)
         {
-            bxd();
+            _Throw_bad_array_new_length();
         }
         void* _Result;
         uint _Size = _Count * 24;
@@ -1061,7 +1062,7 @@ internal unsafe partial class Module1
             uint _Block_size = _Size + _Alignment + 3;
             if (_Block_size <= _Size)
             {
-                bxd();
+                _Throw_bad_array_new_length();
             }
             void* _Ptr = @new(_Block_size);
             if (_Ptr == null)
@@ -1079,7 +1080,7 @@ internal unsafe partial class Module1
                 _invalid_parameter_noinfo_noreturn();
             }
         }
-        return (std.bd*)_Result;
+        return (std.String*)_Result;
     }
 
     internal static VertexCollection** AllocateCollectionPointers(uint _Count, VertexCollection** hint, bool _Try_aligned_allocation)
@@ -1090,7 +1091,7 @@ internal unsafe partial class Module1
         }
         if (_Count > uint.MaxValue / 4)
         {
-            bxd();
+            _Throw_bad_array_new_length();
         }
         void* _Result;
         uint _Size = _Count << 2;
@@ -1100,7 +1101,7 @@ internal unsafe partial class Module1
             uint _Block_size = _Size + _Alignment + 3;
             if (_Block_size <= _Size)
             {
-                bxd();
+                _Throw_bad_array_new_length();
             }
             void* _Ptr = @new(_Block_size);
             if (_Ptr == null)
@@ -1122,10 +1123,10 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// A null destination does nothing. Size and capacity are zeroed first so als and alv see an
+    /// A null destination does nothing. Size and capacity are zeroed first so TidyString and AssignSubstring see an
     /// empty inline string before the copy.
     /// </summary>
-    internal static void ConstructStringCopy(std.tz* allocator, std.bd* _Ptr, std.bd* source)
+    internal static void ConstructStringCopy(std.Allocator* allocator, std.String* _Ptr, std.String* source)
     {
         if (_Ptr == null)
         {
@@ -1135,9 +1136,9 @@ internal unsafe partial class Module1
         {
             *(int*)((byte*)_Ptr + 16) = 0;
             *(int*)((byte*)_Ptr + 20) = 0;
-            als(_Ptr, false, 0);
+            TidyString(_Ptr, false, 0);
             // uint.MaxValue as the count copies the whole source.
-            alv(_Ptr, source, 0, uint.MaxValue);
+            AssignSubstring(_Ptr, source, 0, uint.MaxValue);
         }
         catch
         {
@@ -1172,7 +1173,7 @@ internal unsafe partial class Module1
     /// result must not alias m. The zeroing pass would wipe the source, and later writes would read
     /// already transposed entries.
     /// </summary>
-    internal static glm.bm* TransposeMatrix(glm.bm* result, glm.bm* m)
+    internal static glm.mat4* TransposeMatrix(glm.mat4* result, glm.mat4* m)
     {
         float* _Dst = (float*)result;
         float* _Src = (float*)m;
@@ -1215,7 +1216,7 @@ internal unsafe partial class Module1
     /// <summary>
     /// Subtracts all four components, not three.
     /// </summary>
-    internal static glm.ch* SubtractVector(glm.ch* result, glm.ch* left, glm.ch* right)
+    internal static glm.vec4* SubtractVector(glm.vec4* result, glm.vec4* left, glm.vec4* right)
     {
         float* _Out = (float*)result;
         float* _Left = (float*)left;

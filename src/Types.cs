@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 
 // The program's own native types, sized by the offsets that Module1 reads and writes.
 
-// A model: the index vector (a std.tc) sits at offset 8.
+// A model: the index vector (a std.UIntVector) sits at offset 8.
 [StructLayout(LayoutKind.Sequential, Size = 20)]
 internal struct Model
 {
@@ -36,9 +36,15 @@ internal struct VividControl
 {
 }
 
-// Holds the serial port handle (a ts) at offset 0.
+// Holds the serial port handle (a gcroot) at offset 0.
 [StructLayout(LayoutKind.Sequential, Size = 4)]
 internal struct MARSControl
+{
+}
+
+// An object that holds a tree at offset 112.
+[StructLayout(LayoutKind.Sequential, Size = 120)]
+internal struct TreeOwner
 {
 }
 

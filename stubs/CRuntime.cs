@@ -15,7 +15,7 @@ internal unsafe partial class Module1
     }
 
     // operator new[]
-    internal static void* bvh(uint _Size)
+    internal static void* NewArray(uint _Size)
     {
         return @new(_Size);
     }
@@ -36,7 +36,7 @@ internal unsafe partial class Module1
     }
 
     // Throws bad_array_new_length.
-    internal static void bxd()
+    internal static void _Throw_bad_array_new_length()
     {
         throw new System.OutOfMemoryException("bad array new length");
     }

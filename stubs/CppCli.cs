@@ -1,5 +1,5 @@
-// Stand-in for the C++/CLI runtime: its module-load exceptions, and ts, the handle by which native
-// memory keeps a managed object (a GCHandle, as an int, in its 4 bytes).
+// Stand-in for the C++/CLI runtime: its module-load exceptions, and gcroot, the handle by which
+// native memory keeps a managed object (a GCHandle, as an int, in its 4 bytes).
 using System.Runtime.InteropServices;
 
 namespace g
@@ -27,6 +27,6 @@ namespace g
 }
 
 [StructLayout(LayoutKind.Sequential, Size = 4)]
-internal struct ts
+internal struct gcroot
 {
 }

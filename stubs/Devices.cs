@@ -8,10 +8,10 @@ internal struct CVvdImage
 internal unsafe partial class Module1
 {
     // Set when the MARS control has been opened; nothing here sets it.
-    internal static bool aeh;
+    internal static bool MarsControlOpen;
 
     // VividControl's image processing: a null image fails; any other generates the base frame.
-    internal static bool brm(VividControl* control, CVvdImage* ImageData, bool bLog, bool bDark, int _Mode)
+    internal static bool ProcessImageWithMode(VividControl* control, CVvdImage* ImageData, bool bLog, bool bDark, int _Mode)
     {
         if (ImageData == null)
         {
@@ -22,9 +22,9 @@ internal unsafe partial class Module1
     }
 
     // Releases a MARS control: closes and frees the serial port handle that it holds at 0.
-    internal static void bpn(MARSControl* control)
+    internal static void ReleaseMarsControl(MARSControl* control)
     {
-        GetSerialPort((ts*)control)?.Close();
-        FreeSerialPort((ts*)control);
+        GetSerialPort((gcroot*)control)?.Close();
+        FreeSerialPort((gcroot*)control);
     }
 }

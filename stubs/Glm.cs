@@ -3,27 +3,23 @@ using System.Runtime.InteropServices;
 
 namespace glm
 {
-    // vec3
     [StructLayout(LayoutKind.Sequential, Size = 12)]
-    internal struct bc
+    internal struct vec3
     {
     }
 
-    // vec4
     [StructLayout(LayoutKind.Sequential, Size = 16)]
-    internal struct ch
+    internal struct vec4
     {
     }
 
-    // mat3
     [StructLayout(LayoutKind.Sequential, Size = 36)]
-    internal struct bb
+    internal struct mat3
     {
     }
 
-    // mat4
     [StructLayout(LayoutKind.Sequential, Size = 64)]
-    internal struct bm
+    internal struct mat4
     {
     }
 }

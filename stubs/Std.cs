@@ -1,5 +1,5 @@
 // Stand-in for the parts of the C++ standard library that Module1 uses, over the same 32-bit
-// layout: vectors keep first/last/end at 0/4/8; a string (std.bd) keeps its characters inline at 0
+// layout: vectors keep first/last/end at 0/4/8; a string (std.String) keeps its characters inline at 0
 // while its capacity (at 20) is below 16, else a heap pointer at 0, and its length at 16; a map
 // keeps its head-node pointer at 0 and its size at 4, in 60-byte nodes (left 0, parent 4,
 // right 8, colour 12, is-head 13, key string 16, mapped int 40). Maps are kept ordered but not
@@ -10,118 +10,96 @@ namespace std
 {
     // string
     [StructLayout(LayoutKind.Sequential, Size = 24)]
-    internal struct bd
+    internal struct String
     {
     }
 
     // vectors: of VertexCollection*, of 4-byte elements, of strings, of CVIObject*, of VerTexFormat,
     // of VertexFormat, of uint and of bytes
     [StructLayout(LayoutKind.Sequential, Size = 12)]
-    internal struct be
+    internal struct CollectionPointerVector
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 12)]
-    internal struct bf
+    internal struct Vector
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 12)]
-    internal struct bj
+    internal struct StringVector
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 12)]
-    internal struct bk
+    internal struct ObjectPointerVector
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 12)]
-    internal struct sy
+    internal struct VerTexFormatVector
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 12)]
-    internal struct sz
+    internal struct VertexFormatVector
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 12)]
-    internal struct tc
+    internal struct UIntVector
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 12)]
-    internal struct tu
+    internal struct ByteVector
     {
     }
 
-    // map<string, int> and its tree, under the names its callers use
+    // map<string, int>, as its tree
     [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct sx
-    {
-    }
-
-    [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct tb
-    {
-    }
-
-    [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct th
-    {
-    }
-
-    [StructLayout(LayoutKind.Sequential, Size = 8)]
-    internal struct cd
-    {
-    }
-
-    // An object that holds a tree at offset 112.
-    [StructLayout(LayoutKind.Sequential, Size = 120)]
-    internal struct tt
+    internal struct Tree
     {
     }
 
     // A tree node, and its value: pair<const string, int>
     [StructLayout(LayoutKind.Sequential, Size = 60)]
-    internal struct tg
+    internal struct TreeNode
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 28)]
-    internal struct ta
+    internal struct TreeNodeValue
     {
     }
 
     // iterators: one pointer each
     [StructLayout(LayoutKind.Sequential, Size = 4)]
-    internal struct ss
+    internal struct TreeIterator
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 4)]
-    internal struct su
+    internal struct UIntIterator
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 4)]
-    internal struct tk
+    internal struct StringIterator
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 4)]
-    internal struct tl
+    internal struct ConstStringIterator
     {
     }
 
     [StructLayout(LayoutKind.Sequential, Size = 4)]
-    internal struct tw
+    internal struct VectorIterator
     {
     }
 
-    // allocator
-    internal struct tz
+    internal struct Allocator
     {
     }
 
@@ -139,12 +117,12 @@ namespace std
 
 internal unsafe partial class Module1
 {
-    private static sbyte* StringChars(std.bd* text)
+    private static sbyte* StringChars(std.String* text)
     {
         return *(uint*)((byte*)text + 20) >= 16 ? *(sbyte**)text : (sbyte*)text;
     }
 
-    // The byte allocator behind string storage, under ane's rule: blocks of 0x1000 bytes or more
+    // The byte allocator behind string storage, under FreeBytes's rule: blocks of 0x1000 bytes or more
     // are aligned and keep the real block pointer 4 bytes before them.
     private static sbyte* AllocateBytes(uint _Count)
     {
@@ -153,13 +131,13 @@ internal unsafe partial class Module1
 
     // Deallocates _Count bytes. FreeUInts's count _Count >> 2 reaches 0x1000 bytes exactly when
     // _Count does, so the large-block rule is the same.
-    internal static void ane(sbyte* _Ptr, uint _Count)
+    internal static void FreeBytes(sbyte* _Ptr, uint _Count)
     {
         FreeUInts((uint*)_Ptr, _Count >> 2);
     }
 
     // basic_string::_Tidy_deallocate: back to an inline string of _Newsize characters.
-    internal static void als(std.bd* text, bool _Built, uint _Newsize)
+    internal static void TidyString(std.String* text, bool _Built, uint _Newsize)
     {
         uint _Capacity = *(uint*)((byte*)text + 20);
         if (_Built && _Capacity >= 16)
@@ -169,7 +147,7 @@ internal unsafe partial class Module1
             {
                 ((sbyte*)text)[_Idx] = _Ptr[_Idx];
             }
-            ane(_Ptr, _Capacity + 1);
+            FreeBytes(_Ptr, _Capacity + 1);
         }
         *(uint*)((byte*)text + 20) = 15;
         *(uint*)((byte*)text + 16) = _Newsize;
@@ -177,7 +155,7 @@ internal unsafe partial class Module1
     }
 
     // basic_string::assign(_Right, _Roff, _Count)
-    internal static std.bd* alv(std.bd* text, std.bd* _Right, uint _Roff, uint _Count)
+    internal static std.String* AssignSubstring(std.String* text, std.String* _Right, uint _Roff, uint _Count)
     {
         uint _Right_size = *(uint*)((byte*)_Right + 16);
         if (_Roff > _Right_size)
@@ -197,7 +175,7 @@ internal unsafe partial class Module1
             sbyte* _Ptr = AllocateBytes(_Newcapacity + 1);
             if (_Capacity >= 16)
             {
-                ane(*(sbyte**)text, _Capacity + 1);
+                FreeBytes(*(sbyte**)text, _Capacity + 1);
             }
             *(sbyte**)text = _Ptr;
             *(uint*)((byte*)text + 20) = _Newcapacity;
@@ -213,14 +191,8 @@ internal unsafe partial class Module1
         return(text);
     }
 
-    // basic_string's copy constructor
-    internal static void ajy(std.bd* text, std.bd* _Right)
-    {
-        ConstructStringCopy(null, text, _Right);
-    }
-
     // basic_string::compare(_Off, _Nx, _Ptr, _Count)
-    internal static int blx(std.bd* text, uint _Off, uint _Nx, sbyte* _Ptr, uint _Count)
+    internal static int CompareSubstring(std.String* text, uint _Off, uint _Nx, sbyte* _Ptr, uint _Count)
     {
         uint _Size = *(uint*)((byte*)text + 16);
         if (_Off > _Size)
@@ -243,7 +215,7 @@ internal unsafe partial class Module1
     }
 
     // vector<string>: room for _Count more elements.
-    internal static void bsd(std.bj* vector, uint _Count)
+    internal static void GrowStringVector(std.StringVector* vector, uint _Count)
     {
         byte* _First = *(byte**)vector;
         uint _Size = (uint)((*(byte**)((byte*)vector + 4) - _First) / 24);
@@ -257,7 +229,7 @@ internal unsafe partial class Module1
         if (_First != null)
         {
             System.Buffer.MemoryCopy(_First, _Newvec, _Size * 24, _Size * 24);
-            FreeStrings((std.bd*)_First, _Capacity);
+            FreeStrings((std.String*)_First, _Capacity);
         }
         *(byte**)vector = _Newvec;
         *(byte**)((byte*)vector + 4) = _Newvec + _Size * 24;
@@ -265,50 +237,50 @@ internal unsafe partial class Module1
     }
 
     // map<string, int>::operator[]: the mapped int of _Keyval, inserted as 0 when missing.
-    internal static int* bna(std.sx* map, std.bd* _Keyval)
+    internal static int* GetOrInsertValue(std.Tree* map, std.String* _Keyval)
     {
-        std.tg* _Head = *(std.tg**)map;
-        std.tg* _Parent = _Head;
-        std.tg* _Node = *(std.tg**)((byte*)_Head + 4);
+        std.TreeNode* _Head = *(std.TreeNode**)map;
+        std.TreeNode* _Parent = _Head;
+        std.TreeNode* _Node = *(std.TreeNode**)((byte*)_Head + 4);
         int _Cmp = 0;
         while (*((byte*)_Node + 13) == 0)
         {
-            _Cmp = CompareString(_Keyval, (std.bd*)((byte*)_Node + 16));
+            _Cmp = CompareString(_Keyval, (std.String*)((byte*)_Node + 16));
             if (_Cmp == 0)
             {
                 return (int*)((byte*)_Node + 40);
             }
             _Parent = _Node;
-            _Node = *(std.tg**)((byte*)_Node + (_Cmp < 0 ? 0 : 8));
+            _Node = *(std.TreeNode**)((byte*)_Node + (_Cmp < 0 ? 0 : 8));
         }
-        std.tg* _New = AllocateTreeNodes(1, null, false);
-        *(std.tg**)_New = _Head;
-        *(std.tg**)((byte*)_New + 4) = _Parent;
-        *(std.tg**)((byte*)_New + 8) = _Head;
+        std.TreeNode* _New = AllocateTreeNodes(1, null, false);
+        *(std.TreeNode**)_New = _Head;
+        *(std.TreeNode**)((byte*)_New + 4) = _Parent;
+        *(std.TreeNode**)((byte*)_New + 8) = _Head;
         *(ushort*)((byte*)_New + 12) = 0;
-        ajy((std.bd*)((byte*)_New + 16), _Keyval);
+        ConstructStringCopy(null, (std.String*)((byte*)_New + 16), _Keyval);
         *(int*)((byte*)_New + 40) = 0;
         if (_Parent == _Head)
         {
             // The first node is the root, the leftmost and the rightmost.
-            *(std.tg**)((byte*)_Head + 4) = _New;
-            *(std.tg**)_Head = _New;
-            *(std.tg**)((byte*)_Head + 8) = _New;
+            *(std.TreeNode**)((byte*)_Head + 4) = _New;
+            *(std.TreeNode**)_Head = _New;
+            *(std.TreeNode**)((byte*)_Head + 8) = _New;
         }
         else if (_Cmp < 0)
         {
-            *(std.tg**)_Parent = _New;
-            if (*(std.tg**)_Head == _Parent)
+            *(std.TreeNode**)_Parent = _New;
+            if (*(std.TreeNode**)_Head == _Parent)
             {
-                *(std.tg**)_Head = _New;
+                *(std.TreeNode**)_Head = _New;
             }
         }
         else
         {
-            *(std.tg**)((byte*)_Parent + 8) = _New;
-            if (*(std.tg**)((byte*)_Head + 8) == _Parent)
+            *(std.TreeNode**)((byte*)_Parent + 8) = _New;
+            if (*(std.TreeNode**)((byte*)_Head + 8) == _Parent)
             {
-                *(std.tg**)((byte*)_Head + 8) = _New;
+                *(std.TreeNode**)((byte*)_Head + 8) = _New;
             }
         }
         *(uint*)((byte*)map + 4) += 1;
@@ -316,30 +288,24 @@ internal unsafe partial class Module1
     }
 
     // Destroys a node's value: frees its key string.
-    internal static void bos(std.ta* _Val, int _Unused)
+    internal static void DestroyNodeValue(std.TreeNodeValue* _Val, int _Unused)
     {
-        als((std.bd*)_Val, true, 0);
+        TidyString((std.String*)_Val, true, 0);
     }
 
     // Erases every node and leaves the tree empty.
-    internal static void bqi(std.tt* tree)
+    internal static void ClearTree(std.Tree* tree)
     {
-        std.tg* _Head = *(std.tg**)tree;
-        EraseTree((std.tb*)tree, *(std.tg**)((byte*)_Head + 4));
-        *(std.tg**)_Head = _Head;
-        *(std.tg**)((byte*)_Head + 4) = _Head;
-        *(std.tg**)((byte*)_Head + 8) = _Head;
+        std.TreeNode* _Head = *(std.TreeNode**)tree;
+        EraseTree(tree, *(std.TreeNode**)((byte*)_Head + 4));
+        *(std.TreeNode**)_Head = _Head;
+        *(std.TreeNode**)((byte*)_Head + 4) = _Head;
+        *(std.TreeNode**)((byte*)_Head + 8) = _Head;
         *(uint*)((byte*)tree + 4) = 0;
     }
 
-    // Frees the head node.
-    internal static void bvs(std.cd* tree)
-    {
-        FreeTreeHead((std.th*)tree);
-    }
-
     // ios_base::setf(_Newfmtflags, _Mask)
-    internal static int bzz(std.ios_base* _Iosbase, int _Newfmtflags, int _Mask)
+    internal static int setf(std.ios_base* _Iosbase, int _Newfmtflags, int _Mask)
     {
         int _Oldfmtflags = _Iosbase->_Flags;
         _Iosbase->_Flags = (_Oldfmtflags & ~_Mask) | (_Newfmtflags & _Mask);

@@ -39,28 +39,28 @@ public unsafe class ProgramTests
         float* v = stackalloc float[] { 1, 2, 3 };
         float* m = stackalloc float[] { 1, 2, 3, 4, 5, 6, 7, 8, 10 };
         float* r = stackalloc float[16];
-        Module1.MultiplyVectorMatrix((glm.bc*)r, (glm.bc*)v, (glm.bb*)m);
+        Module1.MultiplyVectorMatrix((glm.vec3*)r, (glm.vec3*)v, (glm.mat3*)m);
         Assert.Equal(new[] { 14f, 32f, 53f }, StdTests.Arr(r, 3));
-        Assert.True(Module1.MultiplyVectorMatrix((glm.bc*)v, (glm.bc*)v, (glm.bb*)m) == (glm.bc*)v);
+        Assert.True(Module1.MultiplyVectorMatrix((glm.vec3*)v, (glm.vec3*)v, (glm.mat3*)m) == (glm.vec3*)v);
         Assert.Equal(new[] { 14f, 32f, 53f }, StdTests.Arr(v, 3));
-        Module1.DivideVector((glm.bc*)r, (glm.bc*)v, 2);
+        Module1.DivideVector((glm.vec3*)r, (glm.vec3*)v, 2);
         Assert.Equal(new[] { 7f, 16f, 26.5f }, StdTests.Arr(r, 3));
-        Module1.ScaleMatrix((glm.bb*)m, 2);
+        Module1.ScaleMatrix((glm.mat3*)m, 2);
         Assert.Equal(new[] { 2f, 4, 6, 8, 10, 12, 14, 16, 20 }, StdTests.Arr(m, 9));
         float* a = stackalloc float[16];
         for (int i = 0; i < 16; i++)
             a[i] = i * i;
-        Module1.TransposeMatrix((glm.bm*)r, (glm.bm*)a);
+        Module1.TransposeMatrix((glm.mat4*)r, (glm.mat4*)a);
         for (int i = 0; i < 16; i++)
             Assert.Equal(a[i % 4 * 4 + i / 4], r[i]);
-        Module1.SubtractVector((glm.ch*)r, (glm.ch*)(a + 12), (glm.ch*)(a + 1));
+        Module1.SubtractVector((glm.vec4*)r, (glm.vec4*)(a + 12), (glm.vec4*)(a + 1));
         Assert.Equal(new[] { 143f, 165f, 187f, 209f }, StdTests.Arr(r, 4));
     }
 
     [Fact]
     public void SerialPortHandleKeepsAndReleasesThePort()
     {
-        ts h = default;
+        gcroot h = default;
         Handle(&h);
         var port = new SerialPort();
         Assert.True(Module1.SetSerialPort(&h, port) == &h);
@@ -88,18 +88,18 @@ public unsafe class ProgramTests
     {
         MARSControl c = default;
         Handle(&c);
-        Module1.SetSerialPort((ts*)&c, new SerialPort());
+        Module1.SetSerialPort((gcroot*)&c, new SerialPort());
         try
         {
             Module1.DestroyMarsControl(&c);
-            Assert.NotNull(Module1.GetSerialPort((ts*)&c));
-            Module1.aeh = true;
+            Assert.NotNull(Module1.GetSerialPort((gcroot*)&c));
+            Module1.MarsControlOpen = true;
             Module1.DestroyMarsControl(&c);
             Assert.Equal(0, *(int*)&c);
         }
         finally
         {
-            Module1.aeh = false;
+            Module1.MarsControlOpen = false;
         }
     }
 

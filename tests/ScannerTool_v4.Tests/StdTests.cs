@@ -8,14 +8,14 @@ public unsafe class StdTests
     {
         var kinds = new (Func<uint, IntPtr> a, Action<IntPtr, uint> f, uint size)[]
         {
-            (n => (IntPtr)Module1.AllocateChars(n, null, true), (p, n) => Module1.ane((sbyte*)p, 2 * n), 2),
+            (n => (IntPtr)Module1.AllocateChars(n, null, true), (p, n) => Module1.FreeBytes((sbyte*)p, 2 * n), 2),
             (n => (IntPtr)Module1.AllocateUInts(n, null, true), (p, n) => Module1.FreeUInts((uint*)p, n), 4),
             (n => (IntPtr)Module1.AllocateVerTexFormats(n, null, true), (p, n) => Module1.FreeVerTexFormats((VerTexFormat*)p, n), 20),
             (n => (IntPtr)Module1.AllocateVertexFormats(n, null, true), (p, n) => Module1.FreeVertexFormats((VertexFormat*)p, n), 24),
-            (n => (IntPtr)Module1.AllocateTreeNodes(n, null, true), (p, n) => Module1.FreeTreeNodes((std.tg*)p, n), 60),
+            (n => (IntPtr)Module1.AllocateTreeNodes(n, null, true), (p, n) => Module1.FreeTreeNodes((std.TreeNode*)p, n), 60),
             (n => (IntPtr)Module1.AllocateCameraPointers(n, null, true), (p, n) => Module1.FreeUInts((uint*)p, n), 4),
             (n => (IntPtr)Module1.AllocateObjectPointers(n, null, true), (p, n) => Module1.FreeObjectPointers((CVIObject**)p, n), 4),
-            (n => (IntPtr)Module1.AllocateStrings(n, null, true), (p, n) => Module1.FreeStrings((std.bd*)p, n), 24),
+            (n => (IntPtr)Module1.AllocateStrings(n, null, true), (p, n) => Module1.FreeStrings((std.String*)p, n), 24),
             (n => (IntPtr)Module1.AllocateCollectionPointers(n, null, true), (p, n) => Module1.FreeCollectionPointers((VertexCollection**)p, n), 4),
         };
         foreach (var (a, f, size) in kinds)
@@ -35,17 +35,17 @@ public unsafe class StdTests
     [Fact]
     public void VectorsAreFreedByCapacityAndCleared()
     {
-        std.sy a = default;
-        std.sz b = default;
-        std.bj c = default;
-        std.bk d = default;
-        std.be e = default;
-        std.tu f = default;
+        std.VerTexFormatVector a = default;
+        std.VertexFormatVector b = default;
+        std.StringVector c = default;
+        std.ObjectPointerVector d = default;
+        std.CollectionPointerVector e = default;
+        std.ByteVector f = default;
         Vec(&a, Module1.AllocateVerTexFormats(300, null, true), 20, 6000);
         Vec(&b, Module1.AllocateVertexFormats(200, null, true), 24, 4800);
         Vec(&c, Module1.AllocateStrings(200, null, true), 48, 4800);
-        Put(*(std.bd**)&c, "a heap string of some length");
-        Put(*(std.bd**)&c + 1, "another heap string, longer");
+        Put(*(std.String**)&c, "a heap string of some length");
+        Put(*(std.String**)&c + 1, "another heap string, longer");
         Vec(&d, Module1.AllocateObjectPointers(1100, null, true), 4, 4400);
         Vec(&e, Module1.AllocateCollectionPointers(1100, null, true), 4, 4400);
         Vec(&f, Module1.AllocateChars(2500, null, true), 1, 5000);
@@ -56,13 +56,13 @@ public unsafe class StdTests
         Module1.DestroyCollectionVector(&e);
         Module1.DestroyByteVector(&f);
         Assert.True(Nulled(&a) && Nulled(&b) && Nulled(&c) && Nulled(&d) && Nulled(&e) && Nulled(&f));
-        std.tc t = default;
+        std.UIntVector t = default;
         uint* u = Module1.AllocateUInts(1100, null, true);
         Vec(&t, u, 8, 4400);
-        std.su i = default;
-        std.tw w = default;
+        std.UIntIterator i = default;
+        std.VectorIterator w = default;
         Assert.True(*(uint**)Module1.GetIndexVectorBegin(&t, &i) == u && *(uint**)Module1.GetIndexVectorEnd(&t, &i) == u + 2);
-        Assert.True(*(uint**)Module1.GetVectorBegin((std.bf*)&t, &w) == u && *(uint**)Module1.GetVectorEnd((std.bf*)&t, &w) == u + 2);
+        Assert.True(*(uint**)Module1.GetVectorBegin((std.Vector*)&t, &w) == u && *(uint**)Module1.GetVectorEnd((std.Vector*)&t, &w) == u + 2);
         Module1.ClearIndexVector(&t);
         Assert.True(((uint**)&t)[1] == u && ((uint**)&t)[2] == u + 1100);
         Module1.TidyIndexVector(&t);
@@ -71,7 +71,7 @@ public unsafe class StdTests
     [Fact]
     public void StringsCompareAssignCopyAndPushBack()
     {
-        std.bd a = default, b = default, c = default, d = default;
+        std.String a = default, b = default, c = default, d = default;
         Put(&a, "abc");
         Put(&b, "abcdefghijklmnopqrstuvwxyz");
         Put(&c, "abd");
@@ -84,7 +84,7 @@ public unsafe class StdTests
         Assert.True(Module1.AssignString(&a, &b) == &a && Get(&a) == Get(&b) && *(uint*)((byte*)&a + 20) >= 16);
         Module1.AssignString(&c, &c);
         Assert.Equal("abd", Get(&c));
-        std.bj v = default;
+        std.StringVector v = default;
         var caps = new int[4];
         for (int k = 0; k < 4; k++)
         {
@@ -92,44 +92,44 @@ public unsafe class StdTests
             caps[k] = (int)(((byte**)&v)[2] - ((byte**)&v)[0]) / 24;
         }
         Assert.Equal(new[] { 1, 2, 3, 4 }, caps);
-        Module1.PushBackString(&v, *(std.bd**)&v);
-        std.bd* s = *(std.bd**)&v;
+        Module1.PushBackString(&v, *(std.String**)&v);
+        std.String* s = *(std.String**)&v;
         Assert.True(((byte**)&v)[2] - (byte*)s == 6 * 24 && ((byte**)&v)[1] - (byte*)s == 5 * 24);
         Assert.Equal(new[] { Get(&b), "abd", Get(&b), "abd", Get(&b) }, new[] { Get(s), Get(s + 1), Get(s + 2), Get(s + 3), Get(s + 4) });
         Module1.DestroyStringVector(&v);
         Assert.True(Nulled(&v));
-        Module1.als(&a, true, 0);
-        Module1.als(&b, true, 0);
-        Module1.als(&d, true, 0);
+        Module1.TidyString(&a, true, 0);
+        Module1.TidyString(&b, true, 0);
+        Module1.TidyString(&d, true, 0);
     }
 
     [Fact]
     public void ModelRegistryFindsInsertsAndIsDestroyed()
     {
-        std.tt owner = default;
+        TreeOwner owner = default;
         var models = (RigidModels*)((byte*)&owner + 112);
-        std.tg* head = Module1.AllocateTreeNodes(1, null, false);
-        *(std.tg**)head = ((std.tg**)head)[1] = ((std.tg**)head)[2] = head;
+        std.TreeNode* head = Module1.AllocateTreeNodes(1, null, false);
+        *(std.TreeNode**)head = ((std.TreeNode**)head)[1] = ((std.TreeNode**)head)[2] = head;
         *((byte*)head + 13) = 1;
-        *(std.tg**)models = head;
-        std.bd k = default, s = default;
+        *(std.TreeNode**)models = head;
+        std.String k = default, s = default;
         Put(&k, "scanner");
         Assert.Equal(0u, Module1.GetModelIndex(models, &k));
-        *Module1.bna((std.sx*)models, &k) = 7;
+        *Module1.GetOrInsertValue((std.Tree*)models, &k) = 7;
         foreach (var n in new[] { "mmm", "a model name longer than 15", "zebra", "scanner", "a", "mmm", "the longest model name of all" })
         {
             Put(&s, n);
             Module1.GetModelIndex(models, &s);
-            Module1.als(&s, true, 0);
+            Module1.TidyString(&s, true, 0);
         }
         Assert.Equal(7u, Module1.GetModelIndex(models, &k));
         Assert.Equal(6u, ((uint*)models)[1]);
-        Assert.True(Get((std.bd*)(*(byte**)head + 16)) == "a" && Get((std.bd*)(((byte**)head)[2] + 16)) == "zebra");
-        std.ss i = default;
-        Assert.True(*(std.tg**)Module1.GetTreeHead((std.tb*)models, &i) == head);
+        Assert.True(Get((std.String*)(*(byte**)head + 16)) == "a" && Get((std.String*)(((byte**)head)[2] + 16)) == "zebra");
+        std.TreeIterator i = default;
+        Assert.True(*(std.TreeNode**)Module1.GetTreeHead((std.Tree*)models, &i) == head);
         Module1.DestroyInnerContainer(&owner);
         Assert.Equal(0u, ((uint*)models)[1]);
-        Module1.als(&k, true, 0);
+        Module1.TidyString(&k, true, 0);
         Model m = default;
         Vec((byte*)&m + 8, Module1.AllocateUInts(1100, null, true), 8, 4400);
         Module1.DestroyModel(&m);
@@ -144,20 +144,20 @@ public unsafe class StdTests
         Assert.Equal(0x2000 | 0x10, ios._Flags);
     }
 
-    internal static void Put(std.bd* d, string s)
+    internal static void Put(std.String* d, string s)
     {
         sbyte* c = stackalloc sbyte[s.Length + 1];
         for (int i = 0; i < s.Length; i++)
             c[i] = (sbyte)s[i];
         c[s.Length] = 0;
-        std.bd h = default;
+        std.String h = default;
         *(sbyte**)&h = c;
         ((uint*)&h)[4] = (uint)s.Length;
         ((uint*)&h)[5] = 16 | (uint)s.Length;
         Module1.ConstructStringCopy(null, d, &h);
     }
 
-    internal static string Get(std.bd* s) => new string(((uint*)s)[5] >= 16 ? *(sbyte**)s : (sbyte*)s, 0, ((int*)s)[4]);
+    internal static string Get(std.String* s) => new string(((uint*)s)[5] >= 16 ? *(sbyte**)s : (sbyte*)s, 0, ((int*)s)[4]);
 
     internal static void Vec(void* v, void* first, int last, int end)
     {
