@@ -477,16 +477,16 @@ internal unsafe partial class Module1
 		// Tested before p, so p = q = 0 lands here and yields c = 1, s = 0, r = 0.
 		if(*q == 0)
 		{
-			double result;
+			double c;
 			if(*p < 0)
 			{
-				result = -1;
+				c = -1;
 			}
 			else
 			{
-				result = 1;
+				c = 1;
 			}
-			a->m_c = result;
+			a->m_c = c;
 			a->m_s = 0;
 			if(z != null)
 			{
@@ -500,16 +500,16 @@ internal unsafe partial class Module1
 			if(x == 0)
 			{
 				a->m_c = 0;
-				double result2;
+				double s;
 				if(*q < 0)
 				{
-					result2 = 1;
+					s = 1;
 				}
 				else
 				{
-					result2 = -1;
+					s = -1;
 				}
-				a->m_s = result2;
+				a->m_s = s;
 				if(z != null)
 				{
 					*z = System.Math.Abs(*q);
@@ -520,38 +520,38 @@ internal unsafe partial class Module1
 				// Dividing by the larger magnitude keeps the ratio at most 1, so squaring it
 				// cannot overflow even when p or q is near the limit of double. Example p = 4, q =
 				// 3: ratio 0.75, root 1.25.
-				double num = *q / x;
-				double num2 = System.Math.Sqrt(num * num + 1);
+				double ratio = *q / x;
+				double root = System.Math.Sqrt(ratio * ratio + 1);
 				// The root takes the sign of p, so c follows p's sign and r = p * root comes out
 				// non-negative.
 				if(x < 0)
 				{
-					num2 = -num2;
+					root = -root;
 				}
-				double num3 = 1 / num2;
-				a->m_c = num3;
-				a->m_s = -(num3 * num);
+				double c = 1 / root;
+				a->m_c = c;
+				a->m_s = -(c * ratio);
 				if(z != null)
 				{
-					*z = *p * num2;
+					*z = *p * root;
 				}
 			}
 			else
 			{
 				// Mirror of the branch above with p and q swapped. Example p = 3, q = 4: ratio
 				// 0.75, root 1.25, s = -0.8, c = 0.6, r = 5.
-				double num4 = x / *q;
-				double num5 = System.Math.Sqrt(num4 * num4 + 1);
+				double ratio = x / *q;
+				double root = System.Math.Sqrt(ratio * ratio + 1);
 				if(*q < 0)
 				{
-					num5 = -num5;
+					root = -root;
 				}
-				double num6 = -1 / num5;
-				a->m_s = num6;
-				a->m_c = -(num6 * num4);
+				double s = -1 / root;
+				a->m_s = s;
+				a->m_c = -(s * ratio);
 				if(z != null)
 				{
-					*z = *q * num5;
+					*z = *q * root;
 				}
 			}
 		}
@@ -570,8 +570,8 @@ internal unsafe partial class Module1
 
 	internal static double Square(double* x)
 	{
-		double num = *x;
-		return num * num;
+		double value = *x;
+		return value * value;
 	}
 
 	/// <summary>
@@ -600,23 +600,7 @@ internal unsafe partial class Module1
 			shifted = null;
 		}
 		MatrixXd* result = a->m_matrix;
-		ProductXprBase* nested = null;
-		// For a non-null other, nested ends one byte below other. A null other leaves nested null,
-		// because step2 comes out null.
-		ProductXprBase* step1 = (ProductXprBase*)(shifted + 1);
-		if(step1 != null)
-		{
-			ProductXprBase* step2 = (ProductXprBase*)((byte*)step1 - 1);
-			if(step2 != null)
-			{
-				ProductXprBase* step3 = (ProductXprBase*)((byte*)step2 + 1);
-				if(step3 != null)
-				{
-					nested = (ProductXprBase*)((byte*)step3 - 1);
-				}
-			}
-		}
-		EvaluateProduct(result, (ProductEvaluator*)nested);
+		EvaluateProduct(result, (ProductEvaluator*)shifted);
 		return result;
 	}
 
@@ -835,31 +819,7 @@ internal unsafe partial class Module1
 
 	internal static ReplicateAssignment* AssignReplicate(ReplicateAssignment* a, ReplicateEvaluator* _rhs)
 	{
-		ReplicateEvaluator* rhs = null;
-		if(_rhs != null)
-		{
-			ReplicateEvaluator* shifted = (ReplicateEvaluator*)((byte*)_rhs + 1);
-			if(shifted != null)
-			{
-				rhs = (ReplicateEvaluator*)((byte*)shifted - 1);
-			}
-		}
-		// The steps cancel, so nested equals _rhs, and a null _rhs stays null.
-		ReplicateXprBase* nested = null;
-		ReplicateXprBase* step1 = (ReplicateXprBase*)((byte*)rhs + 1);
-		if(step1 != null)
-		{
-			ReplicateXprBase* step2 = (ReplicateXprBase*)((byte*)step1 - 1);
-			if(step2 != null)
-			{
-				ReplicateXprBase* step3 = (ReplicateXprBase*)((byte*)step2 + 1);
-				if(step3 != null)
-				{
-					nested = (ReplicateXprBase*)((byte*)step3 - 1);
-				}
-			}
-		}
-		RunReplicateAssignment(a, (ReplicateEvaluator*)nested);
+		RunReplicateAssignment(a, _rhs);
 		return a;
 	}
 
@@ -925,18 +885,8 @@ internal unsafe partial class Module1
 		int rows = dst->m_rows;
 		for(int i = 0; i < rows; i++)
 		{
-			// For a non-null src the two shifts cancel and evaluator equals src.
-			BinaryEvaluator* evaluator = null;
-			if(src != null)
-			{
-				BinaryEvaluator* shifted = (BinaryEvaluator*)((byte*)src + 1);
-				if(shifted != null)
-				{
-					evaluator = (BinaryEvaluator*)((byte*)shifted - 1);
-				}
-			}
-			double* rhs = (double*)evaluator->m_rhs;
-			LhsEvaluator* lhs = &evaluator->m_lhs;
+			double* rhs = (double*)src->m_rhs;
+			LhsEvaluator* lhs = &src->m_lhs;
 			double first = *LhsCoeff((LhsCoeffAccess*)lhs, i, 0) * rhs[0];
 			double* second = LhsCoeff((LhsCoeffAccess*)lhs, i, 1);
 			double value = rhs[1] * *second + first;
@@ -1088,27 +1038,9 @@ internal unsafe partial class Module1
 		}
 		StridedDestination* destination = a->m_destination;
 		double* target = destination->m_data + InnerVectorStride((InnerVectorEvaluator*)destination) * index;
-		StridedScaledSource* source = (StridedScaledSource*)(shifted + 1);
-		StridedScaledSource* dataSource;
-		if(source != null)
-		{
-			dataSource = (StridedScaledSource*)((byte*)source - 1);
-		}
-		else
-		{
-			dataSource = null;
-		}
-		double* value = dataSource->m_data + index;
-		StridedScaledSource* scaleSource;
-		if(source != null)
-		{
-			scaleSource = (StridedScaledSource*)((byte*)source - 1);
-		}
-		else
-		{
-			scaleSource = null;
-		}
-		*target = *target - scaleSource->m_scalar * *value;
+		StridedScaledSource* source = (StridedScaledSource*)shifted;
+		double* value = source->m_data + index;
+		*target = *target - source->m_scalar * *value;
 	}
 
 	/// <summary>
@@ -1264,118 +1196,17 @@ internal unsafe partial class Module1
 		{
 			shifted = null;
 		}
-		// The alternating one-byte steps add up so that, for a non-null other, quotient ends one
-		// byte below other.
-		QuotientXprBase* quotient = null;
-		QuotientXprBase* step1 = (QuotientXprBase*)(shifted + 1);
-		if(step1 != null)
-		{
-			QuotientXprBase* step2 = (QuotientXprBase*)((byte*)step1 - 1);
-			if(step2 != null)
-			{
-				QuotientXprBase* step3 = (QuotientXprBase*)((byte*)step2 + 1);
-				if(step3 != null)
-				{
-					QuotientXprBase* step4 = (QuotientXprBase*)((byte*)step3 - 1);
-					if(step4 != null)
-					{
-						QuotientXprBase* step5 = (QuotientXprBase*)((byte*)step4 + 1);
-						if(step5 != null)
-						{
-							quotient = (QuotientXprBase*)((byte*)step5 - 1);
-						}
-					}
-				}
-			}
-		}
 		double* coeffs = (double*)a;
-
-		QuotientXprBase* firstOuter = null;
-		if(quotient != null)
-		{
-			QuotientXprBase* firstShifted = (QuotientXprBase*)((byte*)quotient + 1);
-			if(firstShifted != null)
-			{
-				firstOuter = (QuotientXprBase*)((byte*)firstShifted - 1);
-			}
-		}
-		QuotientOperand* firstOperand = (QuotientOperand*)((byte*)firstOuter + 1);
-		QuotientOperand* firstBase;
-		if(firstOperand != null)
-		{
-			firstBase = (QuotientOperand*)((byte*)firstOperand - 1);
-		}
-		else
-		{
-			firstBase = null;
-		}
-		// firstBase and secondBase resolve to the same address, so both elements share one
-		// divisor.
-		coeffs[0] = *firstBase->m_data / firstBase->m_divisor;
-
-		QuotientXprBase* secondOuter = null;
-		if(quotient != null)
-		{
-			QuotientXprBase* secondShifted = (QuotientXprBase*)((byte*)quotient + 1);
-			if(secondShifted != null)
-			{
-				secondOuter = (QuotientXprBase*)((byte*)secondShifted - 1);
-			}
-		}
-		QuotientOperand* secondOperand = (QuotientOperand*)((byte*)secondOuter + 1);
-		QuotientOperand* secondBase;
-		if(secondOperand != null)
-		{
-			secondBase = (QuotientOperand*)((byte*)secondOperand - 1);
-		}
-		else
-		{
-			secondBase = null;
-		}
-		coeffs[1] = *(secondBase->m_data + 1) / secondBase->m_divisor;
+		// Both elements share one operand, and so one divisor.
+		QuotientOperand* operand = (QuotientOperand*)shifted;
+		coeffs[0] = *operand->m_data / operand->m_divisor;
+		coeffs[1] = *(operand->m_data + 1) / operand->m_divisor;
 		return (Vector2d*)a;
 	}
 
 	internal static Vector2d* ConstructFromScaled(Vector2Base* a, ScaledVectorXpr* other)
 	{
-		byte* shifted;
-		if(other != null)
-		{
-			shifted = (byte*)other - 1;
-		}
-		else
-		{
-			shifted = null;
-		}
-		// The alternating one-byte steps cancel: a non-null other gives source equal to other, and
-		// a null other leaves source null.
-		ScaledExprBase* source = null;
-		ScaledExprBase* step1 = (ScaledExprBase*)(shifted + 1);
-		if(step1 != null)
-		{
-			ScaledExprBase* step2 = (ScaledExprBase*)((byte*)step1 - 1);
-			if(step2 != null)
-			{
-				ScaledExprBase* step3 = (ScaledExprBase*)((byte*)step2 + 1);
-				if(step3 != null)
-				{
-					ScaledExprBase* step4 = (ScaledExprBase*)((byte*)step3 - 1);
-					if(step4 != null)
-					{
-						ScaledExprBase* step5 = (ScaledExprBase*)((byte*)step4 + 1);
-						if(step5 != null)
-						{
-							ScaledExprBase* step6 = (ScaledExprBase*)((byte*)step5 - 1);
-							if(step6 != null)
-							{
-								source = (ScaledExprBase*)((byte*)step6 + 1);
-							}
-						}
-					}
-				}
-			}
-		}
-		CallAssignScaled((PlainObjectBase*)a, 0, 0, (ScaledVectorXpr*)source);
+		CallAssignScaled((PlainObjectBase*)a, 0, 0, other);
 		return (Vector2d*)a;
 	}
 
@@ -1386,8 +1217,7 @@ internal unsafe partial class Module1
 
 	/// <summary>
 	/// Computes target[index] -= scalar * value[index]. Example target 10, scalar 2, value 3 leaves
-	/// 4. For a non-null other both reads resolve one byte below other, so the data and the scalar
-	/// come from the same source.
+	/// 4. The data and the scalar both come from the source one byte below other.
 	/// </summary>
 	internal static void SubtractScaledCoeff(SubtractKernel* a, int index, ScaledSourceXpr* other)
 	{
@@ -1402,27 +1232,9 @@ internal unsafe partial class Module1
 		}
 		SubtractDestination* destination = a->m_destination;
 		double* target = destination->m_data + VectorBlockEvaluatorIncrement((VectorBlockEvaluator*)destination) * index;
-		ScaledSource* source = (ScaledSource*)(shifted + 1);
-		ScaledSource* dataSource;
-		if(source != null)
-		{
-			dataSource = (ScaledSource*)((byte*)source - 1);
-		}
-		else
-		{
-			dataSource = null;
-		}
-		double* value = dataSource->m_data + index;
-		ScaledSource* scaleSource;
-		if(source != null)
-		{
-			scaleSource = (ScaledSource*)((byte*)source - 1);
-		}
-		else
-		{
-			scaleSource = null;
-		}
-		*target = *target - scaleSource->m_scalar * *value;
+		ScaledSource* source = (ScaledSource*)shifted;
+		double* value = source->m_data + index;
+		*target = *target - source->m_scalar * *value;
 	}
 
 	internal static void StoreSubtractPacket(SubtractDestination* a, int index, __m128d* val)

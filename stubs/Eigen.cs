@@ -398,15 +398,7 @@ namespace Eigen
 	{
 	}
 
-	internal struct ReplicateXprBase
-	{
-	}
-
 	internal struct QuotientXpr
-	{
-	}
-
-	internal struct QuotientXprBase
 	{
 	}
 
@@ -427,10 +419,6 @@ namespace Eigen
 	}
 
 	internal struct ProductXpr
-	{
-	}
-
-	internal struct ProductXprBase
 	{
 	}
 
