@@ -57,7 +57,7 @@ internal unsafe partial class Module1
 
     internal static uint GetModelIndex(RigidModels* models, std.String* gameModelName)
     {
-        return (uint)(*(int*)GetOrInsertValue((std.Tree*)models, gameModelName));
+        return (uint)*GetOrInsertValue((std.Tree*)models, gameModelName);
     }
 
     internal static void DestroyVerTexVector(std.VerTexFormatVector* vector)
@@ -252,7 +252,7 @@ internal unsafe partial class Module1
             }
             _Ptr = (uint*)_Offset;
         }
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static void FreeVerTexFormats(VerTexFormat* _Ptr, uint _Count)
@@ -283,7 +283,7 @@ internal unsafe partial class Module1
             }
             _Ptr = (VerTexFormat*)_Offset;
         }
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static void FreeVertexFormats(VertexFormat* _Ptr, uint _Count)
@@ -314,7 +314,7 @@ internal unsafe partial class Module1
             }
             _Ptr = (VertexFormat*)_Offset;
         }
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static void FreeTreeNodes(std.TreeNode* _Ptr, uint _Count)
@@ -346,7 +346,7 @@ internal unsafe partial class Module1
             }
             _Ptr = (std.TreeNode*)_Offset;
         }
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static uint* AllocateUInts(uint _Count, uint* hint, bool _Try_aligned_allocation)
@@ -679,7 +679,7 @@ internal unsafe partial class Module1
         {
             do
             {
-                *(float*)_Ptr = -999999;
+                *_Ptr = -999999;
                 _Idx--;
                 _Ptr = (float*)((byte*)_Ptr + 4);
             }
@@ -757,7 +757,7 @@ internal unsafe partial class Module1
             }
             catch
             {
-                delete((void*)_Obj, (void*)_Obj);
+                delete(_Obj, _Obj);
                 throw;
             }
             *(byte**)((byte*)vector + 4) += 24;
@@ -860,13 +860,11 @@ internal unsafe partial class Module1
     {
         float* _Out = (float*)result;
         float* _M = (float*)m;
-        float _New_val_z;
-        float _New_val_x;
         // All components of v are copied first, so the result is correct even when result and v
         // are the same vector.
+        float _New_val_x = ((float*)v)[0];
         float _New_val_y = ((float*)v)[1];
-        _New_val_x = ((float*)v)[0];
-        _New_val_z = ((float*)v)[2];
+        float _New_val_z = ((float*)v)[2];
         _Out[0] = _M[1] * _New_val_y + _New_val_x * _M[0] + _M[2] * _New_val_z;
         _Out[1] = _M[3] * _New_val_x + _M[4] * _New_val_y + _M[5] * _New_val_z;
         _Out[2] = _M[6] * _New_val_x + _M[7] * _New_val_y + _M[8] * _New_val_z;
@@ -901,7 +899,7 @@ internal unsafe partial class Module1
             }
             _Ptr = (CVIObject**)_Offset;
         }
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static void FreeStrings(std.String* _Ptr, uint _Count)
@@ -932,7 +930,7 @@ internal unsafe partial class Module1
             }
             _Ptr = (std.String*)_Offset;
         }
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static CameraData** AllocateCameraPointers(uint _Count, CameraData** hint, bool _Try_aligned_allocation)
@@ -1002,7 +1000,7 @@ internal unsafe partial class Module1
             }
             _Ptr = (VertexCollection**)_Offset;
         }
-        delete((void*)_Ptr);
+        delete(_Ptr);
     }
 
     internal static CVIObject** AllocateObjectPointers(uint _Count, CVIObject** hint, bool _Try_aligned_allocation)
@@ -1142,7 +1140,7 @@ internal unsafe partial class Module1
         }
         catch
         {
-            delete((void*)_Ptr, (void*)_Ptr);
+            delete(_Ptr, _Ptr);
             throw;
         }
     }
@@ -1150,23 +1148,21 @@ internal unsafe partial class Module1
     [System.STAThread]
     internal static void Main(string[] args)
     {
-        ScannerTool_v4.WindowMain mainWindow = null;
         System.Windows.Forms.Application.EnableVisualStyles();
         System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
-        ScannerTool_v4.WindowMain newWindow = new ScannerTool_v4.WindowMain();
+        ScannerTool_v4.WindowMain mainWindow = new ScannerTool_v4.WindowMain();
         // The window is disposed on both a normal exit and an exception. The bare throw keeps the
         // original stack trace.
         try
         {
-            mainWindow = newWindow;
-            System.Windows.Forms.Application.Run((System.Windows.Forms.Form)mainWindow);
+            System.Windows.Forms.Application.Run(mainWindow);
         }
         catch
         {
-            ((System.IDisposable)mainWindow).Dispose();
+            mainWindow.Dispose();
             throw;
         }
-        ((System.IDisposable)mainWindow).Dispose();
+        mainWindow.Dispose();
     }
 
     /// <summary>
