@@ -1121,8 +1121,8 @@ internal unsafe partial class Module1
     }
 
     /// <summary>
-    /// A null destination does nothing. Size and capacity are zeroed first so TidyString and AssignSubstring see an
-    /// empty inline string before the copy.
+    /// A null destination does nothing. Size and capacity are zeroed first so TidyString and
+    /// AssignSubstring see an empty inline string before the copy.
     /// </summary>
     internal static void ConstructStringCopy(std.Allocator* allocator, std.String* _Ptr, std.String* source)
     {
@@ -1226,16 +1226,16 @@ internal unsafe partial class Module1
 
     internal static void ThrowNestedModuleLoadException(System.Exception innerException, System.Exception nestedException)
     {
-        throw new g.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
+        throw new CrtImplementationDetails.ModuleLoadExceptionHandlerException("A nested exception occurred after the primary exception that caused the C++ module to fail to load.\n", innerException, nestedException);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage)
     {
-        throw new g.ModuleLoadException(errorMessage);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage);
     }
 
     internal static void ThrowModuleLoadException(string errorMessage, System.Exception innerException)
     {
-        throw new g.ModuleLoadException(errorMessage, innerException);
+        throw new CrtImplementationDetails.ModuleLoadException(errorMessage, innerException);
     }
 }

@@ -2,7 +2,7 @@
 // native memory keeps a managed object (a GCHandle, as an int, in its 4 bytes).
 using System.Runtime.InteropServices;
 
-namespace g
+namespace CrtImplementationDetails
 {
     internal class ModuleLoadException : System.Exception
     {

@@ -1,7 +1,7 @@
 // Stand-in for the parts of the C++ standard library that Module1 uses, over the same 32-bit
-// layout: vectors keep first/last/end at 0/4/8; a string (std.String) keeps its characters inline at 0
-// while its capacity (at 20) is below 16, else a heap pointer at 0, and its length at 16; a map
-// keeps its head-node pointer at 0 and its size at 4, in 60-byte nodes (left 0, parent 4,
+// layout: vectors keep first/last/end at 0/4/8; a string (std.String) keeps its characters inline
+// at 0 while its capacity (at 20) is below 16, else a heap pointer at 0, and its length at 16; a
+// map keeps its head-node pointer at 0 and its size at 4, in 60-byte nodes (left 0, parent 4,
 // right 8, colour 12, is-head 13, key string 16, mapped int 40). Maps are kept ordered but not
 // rebalanced.
 using System.Runtime.InteropServices;
@@ -122,8 +122,8 @@ internal unsafe partial class Module1
         return *(uint*)((byte*)text + 20) >= 16 ? *(sbyte**)text : (sbyte*)text;
     }
 
-    // The byte allocator behind string storage, under FreeBytes's rule: blocks of 0x1000 bytes or more
-    // are aligned and keep the real block pointer 4 bytes before them.
+    // The byte allocator behind string storage, under FreeBytes's rule: blocks of 0x1000 bytes or
+    // more are aligned and keep the real block pointer 4 bytes before them.
     private static sbyte* AllocateBytes(uint _Count)
     {
         return (sbyte*)(_Count >= 0x1000 ? _aligned_malloc(_Count, 32) : @new(_Count));

@@ -8,12 +8,12 @@ public unsafe class ProgramTests
     [Fact]
     public void ModuleLoadFailuresRaiseRuntimeExceptions()
     {
-        Assert.Equal("m", Assert.Throws<g.ModuleLoadException>(() => Module1.ThrowModuleLoadException("m")).Message);
+        Assert.Equal("m", Assert.Throws<CrtImplementationDetails.ModuleLoadException>(() => Module1.ThrowModuleLoadException("m")).Message);
         var inner = new Exception("i");
         var nested = new Exception("n");
-        var e = Assert.Throws<g.ModuleLoadException>(() => Module1.ThrowModuleLoadException("m", inner));
+        var e = Assert.Throws<CrtImplementationDetails.ModuleLoadException>(() => Module1.ThrowModuleLoadException("m", inner));
         Assert.True(e.Message == "m" && e.InnerException == inner);
-        var h = Assert.Throws<g.ModuleLoadExceptionHandlerException>(() => Module1.ThrowNestedModuleLoadException(inner, nested));
+        var h = Assert.Throws<CrtImplementationDetails.ModuleLoadExceptionHandlerException>(() => Module1.ThrowNestedModuleLoadException(inner, nested));
         Assert.True(h.InnerException == inner && h.NestedException == nested);
     }
 
